@@ -1,0 +1,9 @@
+namespace exeGetpropertyList
+{
+    /// <summary>
+    /// App.xaml の相互作用ロジック
+    /// </summary>
+    public partial class App
+    {
+    }
+}
