@@ -103,11 +103,10 @@ namespace exeGetpropertyList
             // empty box the grid is reset but the old results stay shown, because DataContext is
             // not changed.
             if (TextBox1.Text.Equals("")) return;
-            // Only subdirectories are listed, so executables lying directly in the chosen folder
-            // itself are never picked up; Directory.EnumerateDirectories also throws if the path
-            // does not exist.
+            // The chosen folder itself is scanned first, then every subdirectory;
+            // Directory.EnumerateDirectories throws if the path does not exist.
             var directory =
-                from dir in Directory.EnumerateDirectories(TextBox1.Text, "*", SearchOption.AllDirectories)
+                from dir in Directory.EnumerateDirectories(TextBox1.Text, "*", SearchOption.AllDirectories).Prepend(TextBox1.Text)
                 select dir;
             List<string> filepath = new List<string>();
             foreach (var dir in directory)
@@ -168,12 +167,9 @@ namespace exeGetpropertyList
                 dr["IsSpecialBuild"] = list.IsSpecialBuild;
                 dr["FilePath"] = file;
                 m_dt.Rows.Add(dr);
-
-                // Setting the same table on every loop pass has the same effect as setting it
-                // once; if no files were found the loop never runs and the grid keeps its old
-                // DataContext.
-                this.DataGridWindow.DataContext = m_dt;
             }
+
+            this.DataGridWindow.DataContext = m_dt;
         }
 
         /// <summary>
