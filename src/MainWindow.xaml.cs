@@ -103,10 +103,9 @@ namespace exeGetpropertyList
             // empty box the grid is reset but the old results stay shown, because DataContext is
             // not changed.
             if (TextBox1.Text.Equals("")) return;
-            // The chosen folder itself is scanned first, then every subdirectory;
-            // Directory.EnumerateDirectories throws if the path does not exist.
+            // The chosen folder itself is scanned first, then every subdirectory that can be listed.
             var directory =
-                from dir in Directory.EnumerateDirectories(TextBox1.Text, "*", SearchOption.AllDirectories).Prepend(TextBox1.Text)
+                from dir in EnumerateDirectoryTree(TextBox1.Text)
                 select dir;
             List<string> filepath = new List<string>();
             foreach (var dir in directory)
@@ -120,12 +119,10 @@ namespace exeGetpropertyList
                 file = GetFiles(dir, ".exe", ".EXE");
 
                 // GetFiles returns null only after it has already shown the access-denied message;
-                // the window is then closed and the scan stops, so one unreadable folder ends the
-                // whole run.
+                // that folder is then skipped and the scan goes on.
                 if (file == null)
                 {
-                    Close();
-                    break;
+                    continue;
                 }
 
                 filepath.AddRange(file);
@@ -201,6 +198,32 @@ namespace exeGetpropertyList
             Directory.GetFiles(path, "*.*", searchOption)
                 .Where(c => extensions.Any(extension => c.EndsWith(extension)))
                 .ToArray();
+
+        /// <summary>
+        /// Yields path and every directory below it; below a directory that cannot be listed,
+        /// nothing more is yielded, and the walk goes on with the rest.
+        /// </summary>
+        private static IEnumerable<string> EnumerateDirectoryTree(string path)
+        {
+            yield return path;
+            string[] subdirectories;
+            try
+            {
+                subdirectories = Directory.GetDirectories(path);
+            }
+            catch (Exception)
+            {
+                yield break;
+            }
+
+            foreach (var subdirectory in subdirectories)
+            {
+                foreach (var dir in EnumerateDirectoryTree(subdirectory))
+                {
+                    yield return dir;
+                }
+            }
+        }
 
         private void Button_Click2(object sender, RoutedEventArgs e)
         {
