@@ -66,9 +66,8 @@ namespace exeGetpropertyList
             DataGridWindow.Columns.Add(new DataGridTextColumn() { Header = "デバッグ情報", IsReadOnly = false, FontSize = 12, Binding = new Binding("IsDebug") });
             DataGridWindow.Columns.Add(new DataGridTextColumn() { Header = "パッチ", IsReadOnly = false, FontSize = 12, Binding = new Binding("IsPatched") });
             DataGridWindow.Columns.Add(new DataGridTextColumn() { Header = "プレスリリース", IsReadOnly = false, FontSize = 12, Binding = new Binding("IsPreRelease") });
-            // This header repeats the one used for SpecialBuild; this column shows the
-            // IsSpecialBuild flag instead of the text.
-            DataGridWindow.Columns.Add(new DataGridTextColumn() { Header = "スペシャルビルド", IsReadOnly = false, FontSize = 12, Binding = new Binding("IsSpecialBuild") });
+            // This column shows the IsSpecialBuild flag, not the SpecialBuild text.
+            DataGridWindow.Columns.Add(new DataGridTextColumn() { Header = "スペシャルビルドフラグ", IsReadOnly = false, FontSize = 12, Binding = new Binding("IsSpecialBuild") });
             DataGridWindow.Columns.Add(new DataGridTextColumn() { Header = "ファイルパス", IsReadOnly = false, FontSize = 12, Binding = new Binding("FilePath") });
             m_dt = new DataTable("DataGridTest");
             this.m_dt.Columns.Add(new DataColumn("OriginalFilename", typeof(string)));
@@ -114,8 +113,7 @@ namespace exeGetpropertyList
                 // of 256 puts no limit on how many files a folder can hold.
                 string[] file = new string[256];
 
-                // Passing both ".exe" and ".EXE" covers only those two spellings, because EndsWith
-                // is case sensitive; a name ending in ".Exe" would be skipped.
+                // GetFiles compares extensions ignoring case, so ".Exe" is found too.
                 file = GetFiles(dir, ".exe", ".EXE");
 
                 // GetFiles returns null only after it has already shown the access-denied message;
@@ -180,7 +178,7 @@ namespace exeGetpropertyList
                 // Filtering happens after listing every file, so "*.*" together with EndsWith is
                 // what keeps this to the given extensions.
                 return Directory.GetFiles(path, "*.*")
-                .Where(c => extensions.Any(extension => c.EndsWith(extension)))
+                .Where(c => extensions.Any(extension => c.EndsWith(extension, StringComparison.OrdinalIgnoreCase)))
                 .ToArray();
             }
             catch (Exception)
@@ -196,7 +194,7 @@ namespace exeGetpropertyList
         /// </summary>
         public static string[] GetFiles(string path, SearchOption searchOption, params string[] extensions) =>
             Directory.GetFiles(path, "*.*", searchOption)
-                .Where(c => extensions.Any(extension => c.EndsWith(extension)))
+                .Where(c => extensions.Any(extension => c.EndsWith(extension, StringComparison.OrdinalIgnoreCase)))
                 .ToArray();
 
         /// <summary>
