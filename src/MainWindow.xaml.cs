@@ -38,7 +38,6 @@ namespace exeGetpropertyList
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            new TestItem();
             // Column headers and bindings are rebuilt on every click; each Binding path must match
             // a DataTable column name below, or that grid column shows nothing.
             DataGridWindow.Columns.Clear();
