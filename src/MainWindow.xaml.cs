@@ -108,12 +108,8 @@ namespace exeGetpropertyList
             List<string> filepath = new List<string>();
             foreach (var dir in directory)
             {
-                // This array is replaced by the result of GetFiles on the next line, so its size
-                // of 256 puts no limit on how many files a folder can hold.
-                string[] file = new string[256];
-
                 // GetFiles compares extensions ignoring case, so ".Exe" is found too.
-                file = GetFiles(dir, ".exe", ".EXE");
+                string[] file = GetFiles(dir, ".exe", ".EXE");
 
                 // GetFiles returns null only after it has already shown the access-denied message;
                 // that folder is then skipped and the scan goes on.
